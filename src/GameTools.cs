@@ -215,7 +215,7 @@ public class GameTools : MonoBehaviour
       
     /*************************************************************************/
 
-    public void OnExplode (GameObject obj, string type, float offsetX, float offsetY, float sizeFact, bool attach)
+    public void OnExplode (GameObject obj, string type, float offsetX, float offsetY, float sizeFact, bool attach = false)
     {
         // type must match one of the three names exactly. Any other value leaves o null, and
         // Instantiate throws.
@@ -284,7 +284,7 @@ public class GameTools : MonoBehaviour
         
     /*************************************************************************/
 
-    public void Sparks (GameObject obj, string type, float offsetX, float offsetY, float sizeFact, bool attach)
+    public void Sparks (GameObject obj, string type, float offsetX, float offsetY, float sizeFact, bool attach = false)
     {
         GameObject o = null;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using VirtualJoystickPlus;
 /// <summary>
 /// Between-level scene: before the level it plays the intro and controls briefing, and after the
 /// level (gm.beginLevel set) it saves, shows statistics, outro and credits.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using VirtualJoystickPlus;
 
 /// <summary>
 /// Runs the level: first timed wave, then a boss cutscene or bonus branch, further waves and the

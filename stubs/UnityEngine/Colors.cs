@@ -1,0 +1,74 @@
+// Stand-in for the game engine's colour types: only the members the scripts call.
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
+
+		public static Color white => new Color(1f, 1f, 1f, 1f);
+		public static Color black => new Color(0f, 0f, 0f, 1f);
+		public static Color red => new Color(1f, 0f, 0f, 1f);
+		public static Color green => new Color(0f, 1f, 0f, 1f);
+		public static Color blue => new Color(0f, 0f, 1f, 1f);
+		public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
+		public static Color cyan => new Color(0f, 1f, 1f, 1f);
+		public static Color magenta => new Color(1f, 0f, 1f, 1f);
+		public static Color clear => new Color(0f, 0f, 0f, 0f);
+		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+		public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
+		public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
+		public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
+		public static Color operator *(float d, Color x) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
+		public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
+
+		public static bool operator ==(Color x, Color y)
+		{
+			float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
+			return dr * dr + dg * dg + db * db + da * da < 1e-10f;
+		}
+
+		public static bool operator !=(Color x, Color y) => !(x == y);
+
+		public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
+		public override bool Equals(object other) => other is Color c && Equals(c);
+		public override int GetHashCode() => System.HashCode.Combine(r, g, b, a);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+	}
+
+	public struct Color32
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+		static byte ToByte(float f) => (byte)System.MathF.Round(Mathf.Clamp01(f) * 255f);
+
+		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+
+		public bool Equals(Color32 other) => r == other.r && g == other.g && b == other.b && a == other.a;
+		public override bool Equals(object other) => other is Color32 c && Equals(c);
+		public override int GetHashCode() => System.HashCode.Combine(r, g, b, a);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+	}
+}
