@@ -20,6 +20,7 @@ namespace Player
 			EngineHost.RegisterScene("Hexagon", Hexagon);
 			EngineHost.RegisterScene("Character", Character);
 			EngineHost.RegisterResource("Furore", new Font("Furore"));
+			RegisterResources();
 		}
 
 		/// <summary>The object every game scene starts with: it makes the managers when absent and loads the config.</summary>
