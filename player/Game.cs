@@ -97,20 +97,38 @@ namespace Player
 			string verb = eq < 0 ? action : action.Substring(0, eq);
 			string[] args = eq < 0 ? new string[0] : action.Substring(eq + 1).Split(',');
 			Print("do " + action);
-			switch (verb)
+			if ((verb == "click" || verb == "pick" || verb == "slide" || verb == "drag") && !Reachable(Find(args[0])))
 			{
-				case "key": EngineHost.Key(Input.Parse(args[0]), true); break;
-				case "up": EngineHost.Key(Input.Parse(args[0]), false); break;
-				case "tap": EngineHost.Key(Input.Parse(args[0]), true); release.Add(Input.Parse(args[0])); break;
-				case "axis": EngineHost.Axis(args[0], Number(args[1])); break;
-				case "touch": EngineHost.Touches(int.Parse(args[0])); break;
-				case "gui": EngineHost.ClickGui(args[0]); break;
-				case "click": Click(Find(args[0])); break;
-				case "pick": Find(args[0]).GetComponent<Dropdown>().value = int.Parse(args[1]); break;
-				case "slide": Find(args[0]).GetComponent<Slider>().value = Number(args[1]); break;
-				case "drag": Drag(Find(args[0]), args); break;
-				default: throw new ArgumentException("unknown action: " + action);
+				Print("ignored: no event system takes UI input");
+				return;
 			}
+			try
+			{
+				switch (verb)
+				{
+					case "key": EngineHost.Key(Input.Parse(args[0]), true); break;
+					case "up": EngineHost.Key(Input.Parse(args[0]), false); break;
+					case "tap": EngineHost.Key(Input.Parse(args[0]), true); release.Add(Input.Parse(args[0])); break;
+					case "axis": EngineHost.Axis(args[0], Number(args[1])); break;
+					case "touch": EngineHost.Touches(int.Parse(args[0])); break;
+					case "gui": EngineHost.ClickGui(args[0]); break;
+					case "click": Click(Find(args[0])); break;
+					case "pick": Find(args[0]).GetComponent<Dropdown>().value = int.Parse(args[1]); break;
+					case "slide": Find(args[0]).GetComponent<Slider>().value = Number(args[1]); break;
+					case "drag": Drag(Find(args[0]), args); break;
+					default: throw new ArgumentException("unknown action: " + action);
+				}
+			}
+			catch (Exception e) when (!(e is ArgumentException))
+			{
+				EngineHost.Report(e);
+			}
+		}
+
+		/// <summary>UI objects take pointer input only while an event system is on; objects with colliders always do.</summary>
+		static bool Reachable (GameObject target)
+		{
+			return target.GetComponent<RectTransform>() == null || EventSystem.current != null;
 		}
 
 		static float Number (string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

@@ -39,11 +39,9 @@ namespace UnityEngine
 			if (parent != null) copy.transform.SetParent(parent, false);
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
+			// Each copy was registered once, by the GameObject constructor in CopyTree.
 			foreach (GameObject g in copy.Hierarchy())
-			{
-				Engine.Register(g);
 				foreach (Component c in g.components.ToList()) Engine.ComponentAdded(c);
-			}
 			return map[original];
 		}
 
@@ -97,7 +95,16 @@ namespace UnityEngine
 				}
 		}
 
-		static bool IsCollection (Type t) { return t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(List<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>)); }
+		/// <summary>A script's serialized arrays and lists start empty, not null, as the engine's serializer leaves them.</summary>
+		internal static void EmptyCollections (Component script)
+		{
+			for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Fields))
+					if (Serialized(f) && f.GetValue(script) == null && (f.FieldType.IsArray || IsCollection(f.FieldType)))
+						f.SetValue(script, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+		}
+
+		static bool IsCollection (Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
 		static bool DeepType (Type t)
 		{

@@ -27,7 +27,7 @@ namespace UnityEngine
 		internal static readonly List<Exception> exceptions = new List<Exception>();
 		internal static event Action<string> Logged;
 
-		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static void Reset ()
 		{
@@ -51,7 +51,7 @@ namespace UnityEngine
 
 		static MethodInfo Method (Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
+			(Type, string) key = (type, name);
 			MethodInfo m;
 			if (methodCache.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null; t = t.BaseType)

@@ -46,4 +46,25 @@ namespace UnityEngine.EventSystems
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp (PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick (PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag (PointerEventData eventData); }
+
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+	/// <summary>Calls the entries wired for a pointer event on its object (pointer down and up).</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	{
+		public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public System.Collections.Generic.List<Entry> triggers = new System.Collections.Generic.List<Entry>();
+
+		void Execute (EventTriggerType id, BaseEventData data) { foreach (Entry e in triggers) if (e.eventID == id) e.callback.Invoke(data); }
+
+		public virtual void OnPointerDown (PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+		public virtual void OnPointerUp (PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
+	}
 }

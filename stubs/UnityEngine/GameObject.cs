@@ -106,6 +106,7 @@ namespace UnityEngine
 					if (GetComponent(t) == null) AddComponent(t);
 			if (type == typeof(RectTransform) && !(transformValue is RectTransform)) return SwapTransform(new RectTransform());
 			Component c = (Component)Activator.CreateInstance(type, true);
+			if (c is MonoBehaviour) Cloner.EmptyCollections(c);
 			Attach(c);
 			Engine.ComponentAdded(c);
 			return c;

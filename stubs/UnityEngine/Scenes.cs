@@ -129,6 +129,9 @@ namespace UnityEngine
 
 		public static IReadOnlyList<Exception> Exceptions { get { return Engine.exceptions; } }
 
+		/// <summary>Logs an exception thrown by a script the host called, as the engine's event system does.</summary>
+		public static void Report (Exception e) { Engine.Report(e); }
+
 		public static event Action<string> Logged { add { Engine.Logged += value; } remove { Engine.Logged -= value; } }
 
 		/// <summary>Active, live scene objects in creation order.</summary>
