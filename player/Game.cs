@@ -190,6 +190,11 @@ namespace Player
 				string now = "points " + gm.tacticalPoints + ", lives " + gm.playerLives + (defender != null ? ", hit points " + defender.hitPoints : "");
 				if (now != status) { status = now; Print(now); }
 			}
+			else if (scene == "Hexagon")
+			{
+				string now = "lives " + EngineHost.Objects.Count(g => g.name == "_Attemp" && g.GetComponent<Image>().enabled) + ", targets " + EngineHost.Objects.Count(g => g.name == "good");
+				if (now != status) { status = now; Print(now); }
+			}
 			string labels = string.Join(" | ", EngineHost.GuiDrawn);
 			if (labels != gui) { gui = labels; if (labels.Length > 0) Print("gui " + labels); }
 			if (Directory.Exists(DataPath))

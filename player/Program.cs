@@ -41,7 +41,11 @@ namespace Player
 			int next = 0;
 			while (game.Now < seconds && !game.Quit)
 			{
-				while (next < actions.Count && actions[next].Key <= game.Now) game.Do(actions[next++].Value);
+				while (next < actions.Count && actions[next].Key <= game.Now)
+				{
+					try { game.Do(actions[next++].Value); }
+					catch (ArgumentException e) { game.Print("error: " + e.Message); }
+				}
 				game.Frame();
 			}
 			game.Print("end");
