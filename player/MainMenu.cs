@@ -29,7 +29,7 @@ namespace Player
 
 			GameObject main = UI("PanelMainMenu", canvas, typeof(MenuMain), typeof(Menu));
 			GameObject options = UI("PanelOptions", canvas, typeof(MenuOptions), typeof(Menu));
-			GameObject mobile = UI("PanelOptionsMobile", canvas, typeof(MenuOptionsMobile), typeof(Menu));
+			GameObject mobile = UI("PanelOptionsMobile", canvas, typeof(MenuOptionsMobile));
 			GameObject credits = UI("PanelCredits", canvas, typeof(MenuCredits), typeof(Menu));
 			Label("TextStatus", UI("PanelStatusGame", main.transform).transform, "");
 			Label("TextHiScore", UI("PanelScoreGame", main.transform).transform, "");
@@ -37,11 +37,12 @@ namespace Player
 			MenuMain menuMain = main.GetComponent<MenuMain>();
 			menuMain.eventSystem = eventSystem;
 			menuMain.firstSelectedObject = Button("ButtonStart", main.transform, "Start", menuMain, "LoadByName", "BackLevel").gameObject;
-			Button open = Button("ButtonOptions", main.transform, "Options", options, "SetActive", true);
+			// Each switch closes the open panel before it opens the next, so the next one's Menu leaves the cursor shown.
+			Button open = Button("ButtonOptions", main.transform, "Options", main, "SetActive", false);
+			Wire(open.onClick, options, "SetActive", true);
 			Wire(open.onClick, mobile, "SetActive", true);
-			Wire(open.onClick, main, "SetActive", false);
-			Button showCredits = Button("ButtonCredits", main.transform, "Credits", credits, "SetActive", true);
-			Wire(showCredits.onClick, main, "SetActive", false);
+			Button showCredits = Button("ButtonCredits", main.transform, "Credits", main, "SetActive", false);
+			Wire(showCredits.onClick, credits, "SetActive", true);
 			Button("ButtonQuit", main.transform, "Quit", menuMain, "Quit");
 
 			MenuOptions menu = options.GetComponent<MenuOptions>();

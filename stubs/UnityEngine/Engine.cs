@@ -123,7 +123,7 @@ namespace UnityEngine
 		internal static void EnabledChanged (Behaviour b, bool value)
 		{
 			if (value) { Awaken(b); Enable(b); }
-			else Disable(b, false);
+			else if (b.awoken) { if (b is MonoBehaviour) Call(b, "OnDisable"); else b.OnEngineDisable(); }
 		}
 
 		internal static void ActivationChanged (List<GameObject> tree, Dictionary<GameObject, bool> before)
