@@ -34,6 +34,16 @@ namespace Player
 		public float Now { get { return Time.unscaledTime; } }
 		public bool Quit { get { return EngineHost.QuitRequested; } }
 
+		static Game current;
+
+		/// <summary>The engine's log, the music and the videos go to the trace of the game running now.</summary>
+		static Game ()
+		{
+			EngineHost.Logged += line => current?.Print(line);
+			EngineHost.SoundPlayed += (source, clip) => { if (source.GetComponent<AudioManager>() != null) current?.Print("music " + clip.name); };
+			EngineHost.VideoPlayed += (player, clip) => current?.Print(string.Format(CultureInfo.InvariantCulture, "video {0} at speed {1:0.00}", clip.name, player.playbackSpeed));
+		}
+
 		Game (Options options, TextWriter output)
 		{
 			this.options = options;
@@ -49,7 +59,7 @@ namespace Player
 			EngineHost.SetPlatform(options.mobile ? RuntimePlatform.Android : options.platform, options.mobile);
 			game.DataPath = Path.GetFullPath(options.dataPath ?? "data");
 			EngineHost.SetDataPath(game.DataPath);
-			EngineHost.Logged += game.Print;
+			current = game;
 			game.Snapshot(false);
 			Scenes.Register();
 			EngineHost.LoadScene(options.scene);
@@ -195,7 +205,7 @@ namespace Player
 				string now = "lives " + EngineHost.Objects.Count(g => g.name == "_Attemp" && g.GetComponent<Image>().enabled) + ", targets " + EngineHost.Objects.Count(g => g.name == "good");
 				if (now != status) { status = now; Print(now); }
 			}
-			string labels = string.Join(" | ", EngineHost.GuiDrawn);
+			string labels = string.Join(" | ", EngineHost.GuiDrawn).Replace("\n", "\\n");
 			if (labels != gui) { gui = labels; if (labels.Length > 0) Print("gui " + labels); }
 			if (Directory.Exists(DataPath))
 				foreach (string f in Directory.GetFiles(DataPath))

@@ -134,6 +134,10 @@ namespace UnityEngine
 
 		public static event Action<string> Logged { add { Engine.Logged += value; } remove { Engine.Logged -= value; } }
 
+		public static event Action<AudioSource, AudioClip> SoundPlayed { add { AudioSource.Played += value; } remove { AudioSource.Played -= value; } }
+
+		public static event Action<Video.VideoPlayer, Video.VideoClip> VideoPlayed { add { Video.VideoPlayer.Played += value; } remove { Video.VideoPlayer.Played -= value; } }
+
 		/// <summary>Active, live scene objects in creation order.</summary>
 		public static IEnumerable<GameObject> Objects { get { return Engine.SceneObjects().Where(g => g.activeInHierarchy); } }
 
