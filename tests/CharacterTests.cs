@@ -84,7 +84,7 @@ namespace Tests
 
 			Press("d");
 			Assert.Null(combiner.myCombinedMesh);
-			Assert.False(EngineHost.Objects.Any(g => g.name == "MyCombinedMesh"));
+			Assert.DoesNotContain(EngineHost.Objects, g => g.name == "MyCombinedMesh");
 			Assert.All(new[] { "Body", "Head", "Cape" }, s => Assert.True(Skinned(s).gameObject.activeInHierarchy));
 			Assert.Contains("MyCombinedMesh disassembled.", EngineHost.LogLines);
 			NoExceptions();
