@@ -16,14 +16,13 @@ namespace Player
 			Camera().Add<CameraTools>(c => { c.maxXAndY = new Vector2(10f, 0f); c.minXAndY = new Vector2(-10f, 0f); c.shakeDuration = 0.5f; });
 			Obj("Background", new Vector3(0f, 0f, 10f)).Add<SpriteRenderer>(s => s.sprite = new Sprite("Background", 160f, 90f)).gameObject.Add<PositionCorection>(p => p.Z = 10f);
 
-			// The floor's top is at -34, walled at x = -59 and 59; while the lift moves, GroundLeft and GroundRight stand in for it around
-			// the shaft. The lift lights start on, as GameObject.Find only finds active objects.
+			// The floor's top is at -34 from x = -70 to 70 (a ship driven off an end falls); while the lift moves, GroundLeft and
+			// GroundRight stand in for it around the shaft. The lift lights start on, as GameObject.Find only finds active objects.
 			GameObject ground = Obj("Ground", new Vector3(0f, -35f, 0f)).Tagged("Untagged", GroundLayer);
 			ground.Add<BoxCollider2D>(b => b.size = new Vector2(140f, 2f));
 			ground.Add<SpriteRenderer>(s => s.sprite = new Sprite("Ground", 140f, 2f));
 			Obj("GroundLeft", new Vector3(-37.5f, 0f, 0f), ground.transform).Tagged("Untagged", GroundLayer).Add<BoxCollider2D>(b => { b.size = new Vector2(65f, 2f); b.enabled = false; });
 			Obj("GroundRight", new Vector3(37.5f, 0f, 0f), ground.transform).Tagged("Untagged", GroundLayer).Add<BoxCollider2D>(b => { b.size = new Vector2(65f, 2f); b.enabled = false; });
-			foreach (float x in new[] { -60f, 60f }) Obj(x < 0f ? "WallLeft" : "WallRight", new Vector3(x, 15f, 0f), ground.transform).Add<BoxCollider2D>(b => b.size = new Vector2(2f, 30f));
 			GameObject lift = Obj("GroundLift", Vector3.zero, ground.transform).Tagged("Untagged", GroundLayer);
 			lift.Add<Rigidbody2D>(r => r.bodyType = RigidbodyType2D.Kinematic);
 			lift.Add<BoxCollider2D>(b => b.size = new Vector2(10f, 2f));

@@ -190,8 +190,8 @@ namespace Tests
 			Assert.Equal(0, gm.playerLives);
 			Assert.True(g.RunUntil(() => Shows("TextReadyDefender", "Ready\nDefender Three"), 5f));
 			Assert.True(g.RunUntil(() => gm.playerControlLevel == 0, 5f));
-			gm.player.transform.position = new Vector3(0f, -101f, 0f);
-			Assert.True(g.RunUntil(() => Shown("TextGameOver"), 5f));
+			g.Do("axis=Horizontal,1");
+			Assert.True(g.RunUntil(() => Shown("TextGameOver"), 20f));
 			Assert.False(Shown("PanelHudOne"));
 			Assert.True(g.RunUntil(() => EngineHost.ActiveScene == "MainMenu", 7f));
 			NoExceptions();
