@@ -22,11 +22,11 @@ namespace UnityEngine
 		internal static RuntimePlatform platformValue = RuntimePlatform.LinuxPlayer;
 		internal static string dataPath;
 		internal static bool quitRequested;
-		internal static bool playing = true;
 
 		public static bool isMobilePlatform { get { return mobile; } }
 		public static RuntimePlatform platform { get { return platformValue; } }
-		public static bool isPlaying { get { return playing; } }
+		/// <summary>The stand-in has no editor: the game is always playing.</summary>
+		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 
 		/// <summary>The folder the host set (a temp folder otherwise), created on use, without a trailing separator.</summary>
@@ -34,7 +34,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				string path = Path.TrimEndingDirectorySeparator(Path.GetFullPath(dataPath ?? Path.Combine(Path.GetTempPath(), "unity-standin-data")));
+				string path = Path.TrimEndingDirectorySeparator(Path.GetFullPath(dataPath ?? Path.Combine(Path.GetTempPath(), "engine-standin-data")));
 				Directory.CreateDirectory(path);
 				return path;
 			}
@@ -46,7 +46,6 @@ namespace UnityEngine
 		internal static void ResetPlatform ()
 		{
 			quitRequested = false;
-			playing = true;
 			targetFrameRate = -1;
 			Screen.Reset();
 			QualitySettings.Reset();
