@@ -354,7 +354,7 @@ public class AlienAI : MonoBehaviour {
 					foreach (Transform t in targetSeekers) {
 						// Any one seeker's cast hitting the Player layer counts as the player
 						// being in sight.
-						CheckPlayer = CheckPlayer || Physics2D.Linecast (t.position, t.transform.up * -1000f, 1 << LayerMask.NameToLayer("Player"));
+						CheckPlayer = CheckPlayer || Physics2D.Linecast (t.position, t.position + t.transform.up * -1000f, 1 << LayerMask.NameToLayer("Player"));
 					}
 
 					d100 = Random.Range(0, 100 + 1);

@@ -607,7 +607,7 @@ public class AlienDestroyerAI : MonoBehaviour
             thrustDown = true;
             yield return null;
         }
-        thrustUp = false;
+        thrustDown = false;
         moveVertical = false;
         rig.velocity = Vector2.zero;
         //drop bombs
@@ -750,15 +750,14 @@ public class AlienDestroyerAI : MonoBehaviour
         foreach (Transform s in targetSeekersRight)
         {
             Vector2 from = s.position;
-            // The end point is the seeker's down direction scaled by 1000 from the world origin,
-            // not from the seeker.
-            Vector2 to = s.transform.up * -1000;
+            // The end point is 1000 units down the seeker's down direction from the seeker.
+            Vector2 to = s.position + s.transform.up * -1000;
             cResult = cResult || Physics2D.Linecast(from, to, 1 << LayerMask.NameToLayer("Player"));
         }
         foreach (Transform s in targetSeekersLeft)
         {
             Vector2 from = s.position;
-            Vector2 to = s.transform.up * -1000;
+            Vector2 to = s.position + s.transform.up * -1000;
             cResult = cResult || Physics2D.Linecast(from, to, 1 << LayerMask.NameToLayer("Player"));
         }
         //timer
@@ -825,12 +824,16 @@ public class AlienDestroyerAI : MonoBehaviour
         {
             //check
             RaycastHit2D hit = new RaycastHit2D();
-            // Only the last seeker's linecast is kept, since each pass overwrites hit.
+            // The first seeker whose linecast hits is kept.
             foreach (Transform s in targetSeekersCenter)
             {
                 Vector2 from = s.position;
                 Vector2 to = new Vector2(s.position.x, s.position.y -1000);
                 hit = Physics2D.Linecast(from, to, 1 << LayerMask.NameToLayer("Player"));
+                if (hit)
+                {
+                    break;
+                }
             }
             if (hit && hit.collider != null && hit.collider.tag == "Player")
             {

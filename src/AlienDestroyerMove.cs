@@ -56,7 +56,7 @@ public class AlienDestroyerMove : MonoBehaviour
                 //max limit
                 if (Mathf.Abs(rig.velocity.y) > alienDestroyerAI.maxSpeed * 0.5f)
                 {
-                    rig.velocity = new Vector2(rig.velocity.x, Mathf.Sign(rig.velocity.y) * alienDestroyerAI.maxSpeed);
+                    rig.velocity = new Vector2(rig.velocity.x, Mathf.Sign(rig.velocity.y) * alienDestroyerAI.maxSpeed * 0.5f);
                 }
             }
         }

@@ -44,9 +44,9 @@ public class AlienDestroyerSegment : MonoBehaviour
     {
         if (Application.isMobilePlatform)
         {
-            // Halved after hp was recorded, so on mobile a segment starts at or below 50% of hp
-            // and never reaches the 25% mark until damaged.
+            // Halved, and hp with it, so the 25% mark counts from the halved hit points.
             hitPoints /= 2;
+            hp = hitPoints;
         }
     }
 
@@ -128,7 +128,7 @@ public class AlienDestroyerSegment : MonoBehaviour
                 transform.localScale = baseScale * 1f / 0.99f;
                 dir = 1;
             }
-            timer = timer - Time.deltaTime;
+            timer = timer - 0.05f;
             yield return new WaitForSeconds(0.05f);
         }
         transform.localScale = baseScale;

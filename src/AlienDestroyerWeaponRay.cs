@@ -29,8 +29,8 @@ public class AlienDestroyerWeaponRay : MonoBehaviour
         {
             foreach (GameObject child in roundNumbers) //for each possible roundNumber
             {
-                // The charge counter is shared by every round point, so with several points the
-                // last ones can keep charging after the first has fired and reset it.
+                // The charge counter is shared by every round point: it grows once a frame and,
+                // once charged, every point fires before it is reset.
                 if (roundCharge >= roundChargeTime) //if already charged ...
                 {
                     // Stopping first means the isPlaying check below always passes and the shoot
@@ -53,8 +53,6 @@ public class AlienDestroyerWeaponRay : MonoBehaviour
                         instance.GetComponent<Collider2D>().enabled = false; //avoid enemy and player collisions
                         instance.GetComponentInChildren<SpriteRenderer>().sortingOrder = 5; //make ray above all objects
                     }
-                    roundCharge = 0; //set roundCharge to zero
-                    alienDestroyerAI.rayShoot = false; //stop shooting
                 }
                 else
                 {
@@ -65,10 +63,18 @@ public class AlienDestroyerWeaponRay : MonoBehaviour
                         sfx.clip = shootClips[0]; //set charge clip
                         sfx.Play(); //... play sound
                     }
-                    // Charge grows with Update's frame time, so charging takes roundChargeTime
-                    // seconds whatever the frame rate.
-                    roundCharge += Time.deltaTime; //add charge
                 }
+            }
+            if (roundCharge >= roundChargeTime) //if fired ...
+            {
+                roundCharge = 0; //set roundCharge to zero
+                alienDestroyerAI.rayShoot = false; //stop shooting
+            }
+            else
+            {
+                // Charge grows with Update's frame time, so charging takes roundChargeTime
+                // seconds whatever the frame rate.
+                roundCharge += Time.deltaTime; //add charge
             }
         }
     }

@@ -45,6 +45,9 @@ public class Defender : MonoBehaviour {
 
 	private bool shieldDown;
 	private bool underStatusEffectNova = false;
+	private int weaponMoves;
+	private GameObject weaponMoving;
+	private Vector3 weaponMovingBasePos;
 
 	void Awake()
 	{
@@ -287,12 +290,20 @@ public class Defender : MonoBehaviour {
 	/// <summary>
 	/// Slides the weapon up from 2.5% of its resting height to the resting height at 0.6 units per
 	/// second, with firing blocked until it arrives. It ends by snapping to the exact base position
-	/// to remove the overshoot from the last step.
+	/// to remove the overshoot from the last step. A new slide-in puts the weapon of one still
+	/// running back at rest and takes over from it.
 	/// </summary>
 	IEnumerator MoveOutWeapon(GameObject weapon)
 	{
 		weaponSafetyOff = false;
+		if (weaponMoving != null)
+		{
+			weaponMoving.transform.localPosition = weaponMovingBasePos;
+		}
+		int move = ++weaponMoves;
+		weaponMoving = weapon;
 		Vector3 basePos = weapon.transform.localPosition;
+		weaponMovingBasePos = basePos;
 		// If basePos.y is zero or negative the loop still ends, because the start value is no
 		// higher than basePos.y and increases each frame.
 		float newPosY = basePos.y * 0.025f;
@@ -303,6 +314,10 @@ public class Defender : MonoBehaviour {
 			newPosY += moveSpeed * Time.deltaTime;
 			weapon.transform.localPosition = new Vector3(basePos.x, newPosY, basePos.z);
 			yield return null;
+			if (move != weaponMoves)
+			{
+				yield break;
+			}
 		}
 		weapon.transform.localPosition = basePos;
 		weaponSafetyOff = true;

@@ -113,7 +113,7 @@ public class DefenderControls : MonoBehaviour {
 				{
 					shoot = true;
 				}
-				else if (Input.GetKeyUp(Config.buttonShoot))
+				else if (!Input.GetKey(Config.buttonShoot))
 				{
 					shoot = false;
 				}
@@ -135,7 +135,7 @@ public class DefenderControls : MonoBehaviour {
 				{
 					breaks = true;
 				}
-				else if (Input.GetKeyUp(Config.buttonPick))
+				else if (!Input.GetKey(Config.buttonPick))
 				{
 					breaks = false;
 				}
@@ -144,7 +144,7 @@ public class DefenderControls : MonoBehaviour {
 				{
 					pick = true;
 				}
-				else if (Input.GetKeyUp(Config.buttonPick))
+				else if (!Input.GetKey(Config.buttonPick))
 				{
 					pick = false;
 				}

@@ -80,8 +80,7 @@ public class GameTools : MonoBehaviour
     // Object Scale Out
     public void ScaleOut (GameObject obj, float scaleEnd, float scaleSpeed)
     {
-        // Only the first call starts anything. scaleOutCoroutine is never reset, so later calls on
-        // the same component do nothing.
+        // A call while a scale-out is still running does nothing.
         if (scaleOutCoroutine == null)
         {
             scaleOutCoroutine = StartCoroutine(ScaleOutCoroutine(obj, scaleEnd, scaleSpeed));
@@ -105,6 +104,7 @@ public class GameTools : MonoBehaviour
 
         // This snaps to exactly scaleEnd, because the last step overshoots below it.
         obj.transform.localScale = new Vector3(newScale, newScale, newScale);
+        scaleOutCoroutine = null;
     }
 
     /*************************************************************************/

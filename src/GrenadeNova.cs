@@ -50,9 +50,10 @@ public class GrenadeNova : MonoBehaviour
             {
                 gameTools.Sparks(gameObject, "SparksForce", 0.0f, 0.0f, 1.0f, false);
 
-                // A shield hit destroys the grenade before the explosion runs, so it deals no
-                // damage.
+                // A shield hit destroys the grenade and stops its Update, so the explosion never
+                // runs and it deals no damage.
                 Destroy(gameObject);
+                enabled = false;
             }
 
             grenadeHit = true;

@@ -50,8 +50,9 @@ public class GrenadeStar : MonoBehaviour
             {
                 gameTools.Sparks(gameObject, "SparksForce", 0.0f, 0.0f, 1.0f, false);
 
-                // Shield contact removes the grenade before it can explode.
+                // Shield contact removes the grenade and stops its Update before it can explode.
                 Destroy(gameObject);
+                enabled = false;
             }
 
             grenadeHit = true;

@@ -256,6 +256,19 @@ namespace Tests
 			Assert.Equal(1, OnShip(g, "GrenadeStar", 3));
 			Assert.Equal(3, OnShip(g, "GrenadeStar", 3, 3f));
 			Assert.Equal(1, OnShip(g, "GrenadeStar", 2, 3f));
+
+			// A force shield over the ship takes either grenade, which then neither explodes nor hurts the ship.
+			Func<string, int, int> shielded = (round, hitPoints) =>
+			{
+				Ship.hitPoints = hitPoints;
+				GameObject shield = Spawn("ForceShield", ShipAt.x, ShipAt.y + 2f);
+				Fire(round, ShipAt + Vector3.up * 2.6f);
+				g.Run(0.2f);
+				Object.Destroy(shield);
+				return Ship.hitPoints;
+			};
+			Assert.Equal(3, shielded("GrenadeNova", 3));
+			Assert.Equal(2, shielded("GrenadeStar", 2));
 			NoExceptions();
 		}
 
@@ -286,7 +299,10 @@ namespace Tests
 			g.Run(0.1f);
 			Collider2D[] cols = boss.GetComponentsInChildren<Collider2D>();
 			Assert.True(boss.transform.position.y > 55f && cols.All(c => !c.enabled));
-			Assert.True(g.RunUntil(() => cols.All(c => c.enabled), 8f));
+			Rigidbody2D body = boss.GetComponent<Rigidbody2D>();
+			float climb = 0f;
+			Assert.True(g.RunUntil(() => { climb = Mathf.Max(climb, Mathf.Abs(body.velocity.y)); return cols.All(c => c.enabled); }, 12f));
+			Assert.InRange(climb, 4f, 5f + 1000f / body.mass * Time.fixedDeltaTime); // half the top speed of 10, and one step of thrust
 			Assert.InRange(boss.transform.position.y, 8f, 10f);
 			AlienDestroyerSegment hull = boss.transform.Find("Hull").GetComponent<AlienDestroyerSegment>();
 			Action<string> beamTwice = part => { for (int i = 0; i < 2; i++) Fire("IBeam", boss.transform.Find(part).position + Vector3.down * 5f); g.Run(0.2f); };
@@ -302,6 +318,23 @@ namespace Tests
 			Assert.Equal(2 * 1500 + 5000, gm.tacticalPoints + gm.newPoints);
 			g.Run(20f);
 			Assert.True(boss == null);
+			NoExceptions();
+		}
+
+		[Fact]
+		public void TheDestroyersRayChargesOnceAndThenFiresFromEachPoint ()
+		{
+			Game g = Level();
+			AlienDestroyerAI ai = Boss(false).GetComponent<AlienDestroyerAI>();
+			ai.enabled = false;
+			AlienDestroyerWeaponRay ray = ai.GetComponentInChildren<AlienDestroyerWeaponRay>();
+			ray.roundNumbers = new[] { ray.roundNumbers[0], Object.Instantiate(ray.roundNumbers[0], ray.transform) };
+			ai.rayShoot = true;
+			g.Run(ray.roundChargeTime - 0.2f);
+			Assert.Empty(Object.FindObjectsOfType<RayCapital>());
+			g.Run(0.4f);
+			Assert.Equal(2, Object.FindObjectsOfType<RayCapital>().Length);
+			Assert.False(ai.rayShoot);
 			NoExceptions();
 		}
 
@@ -323,7 +356,7 @@ namespace Tests
 				idle |= ai.maxSpeed == 4f && Mathf.Abs(p.x) <= 4f;
 				swipe |= p.y >= 15f && Mathf.Abs(p.x) >= 49f;
 				background |= p.y >= 60f && boss.transform.localScale.x == 0.5f && !boss.GetComponentInChildren<Collider2D>().enabled;
-				bombs |= background && Count("BombLarge") > 0;
+				bombs |= background && Count("BombLarge") > 0 && !ai.thrustDown;
 				ray |= Object.FindObjectsOfType<RayCapital>().Any(r => r.GetComponent<Collider2D>().enabled);
 				return idle && swipe && bombs && ray;
 			}, 200f);

@@ -165,6 +165,19 @@ namespace Tests
 			Assert.True(g.RunUntil(() => Find("PanelMPS/SliderMPS").GetComponent<Slider>().value >= 0.5f, 2f));
 			Assert.True(g.RunUntil(() => Object.FindObjectOfType<IBeam>() != null, 2f));
 			Assert.True(g.RunUntil(() => Shown("PanelMPS/TextHam1000"), 8f));
+
+			// A pickup while a weapon still slides in takes over: firing waits for the new weapon, and each comes to rest in place.
+			g.Do("up=Mouse0");
+			Ship.ActivateWeaponCannon();
+			g.Run(0.6f);
+			Ship.ActivateWeaponPF();
+			g.Run(0.3f);
+			Assert.False(Ship.weaponSafetyOff);
+			Ship.ActivateWeaponPF();
+			g.Run(2f);
+			Assert.True(Ship.weaponSafetyOff);
+			Assert.Equal(0.5f, weapons.Find("WeaponCannon").localPosition.y);
+			Assert.Equal(0.5f, weapons.Find("WeaponPF").localPosition.y);
 			NoExceptions();
 		}
 
@@ -234,15 +247,19 @@ namespace Tests
 		public void EscapePausesIntoTheLevelMenuResumeGoesOnAndAbortReturnsToTheMainMenuWithoutGameOver ()
 		{
 			Game g = Play();
+			DefenderControls controls = gm.player.GetComponent<DefenderControls>();
+			g.Do("key=Mouse0");
+			g.Run(0.1f);
 			g.Do("tap=escape");
 			g.Run(0.1f);
-			Assert.True(Shown("PanelLevelMenu") && Time.timeScale == 0f);
+			Assert.True(Shown("PanelLevelMenu") && Time.timeScale == 0f && controls.shoot);
 			float time = Time.time;
+			g.Do("up=Mouse0");
 			g.Run(1f);
 			Assert.Equal(time, Time.time);
 			g.Do("click=PanelLevelMenu/ButtonResume");
 			g.Run(0.1f);
-			Assert.False(Shown("PanelLevelMenu"));
+			Assert.False(Shown("PanelLevelMenu") || controls.shoot);
 			Assert.True(Time.time > time);
 			g.Do("tap=escape");
 			g.Run(0.1f);
