@@ -121,6 +121,38 @@ namespace Tests
 			NoExceptions();
 		}
 
+		/// <summary>With the character moved and turned, the cape set back, the head on a bone array of its own and a body material
+		/// without a normal map, the combine completes, and each combined vertex keeps its source's bone and, skinned in the rest
+		/// pose, its source's place.</summary>
+		[Fact]
+		public void ACombineAwayFromTheOriginKeepsEachVertexOnItsBoneAndPlace ()
+		{
+			StartCharacter();
+			Press("i");
+			combiner.transform.position = new Vector3(2, 0, 1);
+			combiner.transform.rotation = Quaternion.Euler(0, 90, 0);
+			Skinned("Head").bones = Skinned("Head").bones.Reverse().ToArray();
+			Skinned("Cape").transform.localPosition = new Vector3(0, 0, -0.2f);
+			Skinned("Body").sharedMaterials[1].SetTexture("_BumpMap", null);
+			Press("c");
+			AssertCombined("Body", "Head", "Cape");
+			Assert.Contains("Error: Body Body1 does not contain a normal map texture! Atlasing will fail!", EngineHost.LogLines);
+			SkinnedMeshRenderer combined = combiner.myCombinedMesh.GetComponent<SkinnedMeshRenderer>();
+			Vector3[] vertices = combined.sharedMesh.vertices;
+			BoneWeight[] weights = combined.sharedMesh.boneWeights;
+			Matrix4x4[] poses = combined.sharedMesh.bindposes;
+			int v = 0;
+			foreach (SkinnedMeshRenderer s in new[] { "Body", "Head", "Cape" }.Select(Skinned))
+				for (int i = 0; i < s.sharedMesh.vertexCount; i++, v++)
+				{
+					int b = weights[v].boneIndex0;
+					Assert.Same(s.bones[s.sharedMesh.boneWeights[i].boneIndex0], combined.bones[b]);
+					Vector3 skinned = combined.bones[b].localToWorldMatrix.MultiplyPoint3x4(poses[b].MultiplyPoint3x4(vertices[v]));
+					Assert.InRange((skinned - s.transform.localToWorldMatrix.MultiplyPoint3x4(s.sharedMesh.vertices[i])).magnitude, 0f, 0.001f);
+				}
+			NoExceptions();
+		}
+
 		[Fact]
 		public void RagdollButtonTrapAndMouseLook ()
 		{

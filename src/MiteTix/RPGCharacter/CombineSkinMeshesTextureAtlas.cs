@@ -85,9 +85,8 @@ namespace MiteTix.RPGCharacter
 				}
 
 				// Uses the armature's first child as the master bone only when it is named
-				// "Master" and none was assigned. This runs before the null check below, so a
-				// missing armature throws here.
-				if (!masterBone && armature.transform.GetChild(0).gameObject.name == "Master") masterBone = armature.transform.GetChild(0).gameObject;
+				// "Master" and none was assigned.
+				if (!masterBone && armature && armature.transform.GetChild(0).gameObject.name == "Master") masterBone = armature.transform.GetChild(0).gameObject;
 
 				if (!armature) Debug.LogWarning("Armature not found! Please assign an Armature!");
 
@@ -308,16 +307,18 @@ namespace MiteTix.RPGCharacter
 			//Add all of the textures of the skinned mesh renderers to a texture array.
 			foreach (SkinnedMeshRenderer meshRend in mySkinnedMeshes)
 			{
+				int firstBone = bones.Count;
 				foreach (Transform b in meshRend.bones)
 				{
 					bones.Add(b);
 				}
-				// Weights are copied unchanged, so their bone indices stay local to this
-				// renderer's bone array. This only works while the bones are appended in the same
-				// order as the meshes.
+				// Weights are copied with their bone indices moved past the bones of the earlier
+				// renderers, so they point at this renderer's bones in the combined bone list.
 				foreach (BoneWeight b in meshRend.sharedMesh.boneWeights)
 				{
-					boneWeights.Add(b);
+					BoneWeight w = b;
+					w.boneIndex0 += firstBone; w.boneIndex1 += firstBone; w.boneIndex2 += firstBone; w.boneIndex3 += firstBone;
+					boneWeights.Add(w);
 				}
 				for (int subMesh = 0; subMesh < meshRend.sharedMesh.subMeshCount; subMesh++)
 				{
@@ -335,7 +336,7 @@ namespace MiteTix.RPGCharacter
 					}
 					else Debug.LogError(meshRend.name + " " + sm.name + " does not contain a diffuse texture! Atlasing will fail!");
 
-					if (sm.HasProperty("_BumpMap"))
+					if (sm.HasProperty("_BumpMap") && sm.GetTexture("_BumpMap"))
 					{
 						Texture2D oldTex = (Texture2D)sm.GetTexture("_BumpMap");
 						Texture2D tempTexNorm = new Texture2D(oldTex.width, oldTex.height, textureFormat, isMipMap);
@@ -344,7 +345,7 @@ namespace MiteTix.RPGCharacter
 					}
 					else Debug.LogError(meshRend.name + " " + sm.name + " does not contain a normal map texture! Atlasing will fail!");
 
-					if (sm.HasProperty("_MetallicGlossMap"))
+					if (sm.HasProperty("_MetallicGlossMap") && sm.GetTexture("_MetallicGlossMap"))
 					{
 						Texture2D oldTex = (Texture2D)sm.GetTexture("_MetallicGlossMap");
 						Texture2D tempTexMetallic = new Texture2D(oldTex.width, oldTex.height, textureFormat, isMipMap);
@@ -375,9 +376,10 @@ namespace MiteTix.RPGCharacter
 					// remapping after the atlases are packed.
 					numVertsInMat[meshProccessedCount] = ci.mesh.vertices.Length;
 
-					// invertMatrix picks whether the instance transform multiplies by the root's
-					// world-to-local matrix or by its inverse.
-					if (invertMatrix) ci.transform = meshRend.transform.localToWorldMatrix * transform.worldToLocalMatrix.inverse;
+					// With invertMatrix (the default) the instance transform takes the mesh into the
+					// root's space: the root's world-to-local matrix times the mesh's local-to-world
+					// matrix. Without it, the two are multiplied the other way round.
+					if (invertMatrix) ci.transform = transform.worldToLocalMatrix * meshRend.transform.localToWorldMatrix;
 					else ci.transform = meshRend.transform.localToWorldMatrix * transform.worldToLocalMatrix;
 
 					combineInstances.Add(ci);
@@ -393,9 +395,9 @@ namespace MiteTix.RPGCharacter
 			List<Matrix4x4> bindposes = new List<Matrix4x4>();
 			for (int i = 0; i < bones.Count; i++)
 			{
-				// Builds one bind pose per bone in the same order as the bones list, so the bone
-				// indices kept in the copied weights still point at matching entries.
-				bindposes.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix);
+				// Builds one bind pose per bone in the same order as the bones list, so the moved
+				// bone indices in the copied weights point at matching entries.
+				bindposes.Add(bones[i].worldToLocalMatrix * transform.localToWorldMatrix);
 			}
 
 			SkinnedMeshRenderer smr = myCombinedMesh.gameObject.AddComponent<SkinnedMeshRenderer>();
