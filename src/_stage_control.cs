@@ -456,8 +456,13 @@ public class _stage_control : MonoBehaviour {
         {
             _playermove = _jump(_go.position);
             StartCoroutine(_playermove);
-            _cubeslist.Add(_go.GetComponent<Transform>());
-            _cubeslist_active.Remove(_go.GetComponent<Transform>());
+            // _resetgo has already pooled a tapped target, and a wrongly tapped tile never left the
+            // pool, so the tile goes back only when it is neither pooled nor picked as a target again.
+            if (_go.name != "good" && !_cubeslist.Contains(_go))
+            {
+                _cubeslist.Add(_go.GetComponent<Transform>());
+                _cubeslist_active.Remove(_go.GetComponent<Transform>());
+            }
         }
     }
 
@@ -522,7 +527,8 @@ public class _stage_control : MonoBehaviour {
 
     void _gameover() {
         _is_gameover = true;
-        StopCoroutine(_crtr);
+        // The chain has not started when the game ends before the first good tap.
+        if (_crtr != null) StopCoroutine(_crtr);
         GetComponent<_UI_Control>()._ingame(false);
         GetComponent<_UI_Control>()._gameover(true);
 

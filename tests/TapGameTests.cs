@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,9 +21,9 @@ namespace Tests
 		static int Score () { return int.Parse(Stage.GetComponent<_UI_Control>()._score_text.text); }
 
 		/// <summary>Starts the scene, presses Play and lets the grid settle.</summary>
-		Game Play ()
+		Game Play (int seed = 0)
 		{
-			Game game = Start("Hexagon");
+			Game game = Start("Hexagon", seed: seed);
 			game.Do("click=PanelStart/ButtonStart");
 			game.Run(1.1f);
 			return game;
@@ -87,6 +89,34 @@ namespace Tests
 			int score = Score();
 			game.Do("click=good");
 			Assert.InRange(Score() - score, 250, 1250);
+			NoExceptions();
+		}
+
+		[Fact]
+		public void TappedTilesGoBackToThePoolOnceAndATargetNeverStaysThere ()
+		{
+			Game game = Play(4);
+			List<Transform> pool = (List<Transform>)typeof(_stage_control).GetField("_cubeslist", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Stage);
+			_platform[] tiles = Find("All_Parent").GetComponentsInChildren<_platform>();
+			GameObject first = Targets()[0];
+			for (int i = 0; i < 3; i++)
+			{
+				if (i < 2) game.Do("click=good"); else Miss(game, 1);
+				// With seed 4 the first tap picks the tapped tile again as the next target.
+				if (i == 0) Assert.Same(first, Assert.Single(Targets()));
+				Assert.Equal(tiles.Length - Targets().Length, pool.Count);
+				Assert.Equal(tiles.Select(t => t.transform).Where(t => t.name != "good").ToHashSet(), pool.ToHashSet());
+			}
+			Assert.Equal(2, Lives());
+		}
+
+		[Fact]
+		public void WrongTapsBeforeTheFirstGoodTapEndTheGame ()
+		{
+			Game game = Play();
+			Miss(game, 3);
+			Assert.True(Shown("PanelGameOver/TextGameOver"));
+			Assert.False(Shown("PanelHUD"));
 			NoExceptions();
 		}
 

@@ -284,6 +284,7 @@ namespace UnityEngine
 
 		public void StopCoroutine (IEnumerator routine)
 		{
+			if (routine == null) throw new NullReferenceException("routine is null"); // as the engine does
 			foreach (Coroutine c in coroutines.ToList()) if (c.Runs(routine)) c.Stop();
 		}
 
