@@ -55,6 +55,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void AudioPlay(AudioClip playClip, bool inLoop) //for select and play a clip
     {
+        StopAllCoroutines(); //stop a fade still running, so it can't fade out the new clip
         if (audioSource.isPlaying) //if source still playing ...
         {
             audioSource.Stop(); //... stop source
@@ -89,7 +90,7 @@ public class AudioManager : MonoBehaviour
     {
         while (audioSource.isPlaying == true) //fade while clip is playing
         {
-            if (audioSource.volume > 0) //if sound volume is not muted yet ...
+            if (audioSource.volume > 0 && fadeSpeed > 0) //if sound volume is not muted yet ...
             {
                 audioSource.volume -= fadeSpeed * Time.deltaTime; //... make clip softer
             }

@@ -39,11 +39,15 @@ public class DataManager
             Debug.LogError("Game file not found"); //... error on log
             return;
         }
-        StreamReader reader = new StreamReader(fileStream);
+        using StreamReader reader = new StreamReader(fileStream); //closes the file also when parsing throws
         // JsonUtility fills public fields by name; fields absent from the file keep their default
         // values.
         GameData gameData = JsonUtility.FromJson<GameData>(reader.ReadToEnd()); //reverse game file
         reader.Close(); //close file
+        if (gameData == null) //an empty game file keeps the current values
+        {
+            return;
+        }
         //get game information
         GameManager.instance.gameFinished = gameData.gameFinished;
         GameManager.instance.tacticalPointsHiScoreGame = gameData.hiScoreGame;
@@ -51,7 +55,7 @@ public class DataManager
 
     public void SaveConfig() //write config
     {
-        FileStream fileStream = File.Open(Application.persistentDataPath + configName, FileMode.Create); //read config file
+        using FileStream fileStream = File.Open(Application.persistentDataPath + configName, FileMode.Create); //read config file, closed also when writing throws
         ConfigData configData = new ConfigData(Config.resolutionWidth, Config.resolutionHeight, Config.qualityLevel, Config.fullscreenMode, Config.verticalSync, Config.volumeMaster, Config.volumeSound, Config.volumeMusic, Config.sleepMode,
             Config.fpsCounter, Config.buttonShoot, Config.buttonJump, Config.buttonPick); //fill config variables
         // XmlSerializer needs the public parameterless ConfigData constructor.
@@ -78,8 +82,10 @@ public class DataManager
         // external entities.
         readerSettings.DtdProcessing = DtdProcessing.Ignore;
         readerSettings.XmlResolver = null;
-        XmlReader xmlReader = XmlReader.Create(fileStream, readerSettings);
-        // A file that is not valid XML makes Deserialize throw, so nothing after this point runs.
+        readerSettings.CloseInput = true; //closing the reader closes the file
+        using XmlReader xmlReader = XmlReader.Create(fileStream, readerSettings);
+        // A file that is not valid XML makes Deserialize throw, so nothing after this point runs
+        // but the closing of the reader and the file.
         ConfigData configData = (ConfigData)new XmlSerializer(typeof(ConfigData)).Deserialize(xmlReader); //reverse config file
         xmlReader.Close();
         fileStream.Close(); //close file

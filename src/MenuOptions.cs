@@ -221,6 +221,11 @@ public class MenuOptions : MonoBehaviour
                         currentButtonControls.transform.Find("Text").GetComponent<Text>().text = Config.buttonPick.ToString();
                     }
                 }
+                else
+                {
+                    // A refused key keeps the assigned key, so its name is shown again
+                    currentButtonControls.transform.Find("Text").GetComponent<Text>().text = (currentButtonControls.name == "ButtonShoot" ? Config.buttonShoot : currentButtonControls.name == "ButtonJump" ? Config.buttonJump : Config.buttonPick).ToString();
+                }
 
                 currentButtonControls.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
 

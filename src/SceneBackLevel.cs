@@ -180,11 +180,11 @@ public class SceneBackLevel : MonoBehaviour
         yield return new WaitForSeconds(1.5f);
 
         text1.SetActive(false);
-        // Resizing before deactivating restores the reticle shrunk by ChangeRecticleSize; image1
-        // is then given eSize, so the two sizes are applied in this order.
+        // Resizing before deactivating restores the reticle shrunk by ChangeRecticleSize; image2
+        // gets its own recorded size back.
         image1.GetComponent<RectTransform>().sizeDelta = new Vector2(rSize, rSize);
         image1.SetActive(false);
-        image1.GetComponent<RectTransform>().sizeDelta = new Vector2(eSize, eSize);
+        image2.GetComponent<RectTransform>().sizeDelta = new Vector2(eSize, eSize);
         image2.SetActive(false);
 
         SceneManager.LoadScene(sName, LoadSceneMode.Single);

@@ -35,6 +35,9 @@ public class TextBlink : MonoBehaviour
         if(blinkTextCoroutine != null) StopCoroutine(blinkTextCoroutine);
 
         if(blinkTimerCoroutine != null) StopCoroutine(blinkTimerCoroutine);
+
+        // Put the message back if blanked mid-blink, so the next enable takes it again.
+        if(textComp.text == "") textComp.text = message;
     }
 
     IEnumerator BlinkText() {

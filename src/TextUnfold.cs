@@ -37,6 +37,9 @@ public class TextUnfold : MonoBehaviour
         if(typeTextCoroutine != null) StopCoroutine(typeTextCoroutine);
 
         if(letterTimerCoroutine != null) StopCoroutine(letterTimerCoroutine);
+
+        // Put the whole message back if typing is cut short, so the next enable takes it again.
+        textComp.text = message;
     }
 
     IEnumerator TypeText() {

@@ -93,6 +93,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheIntroKeepsItsWholeTextWhenHiddenMidTyping ()
+		{
+			Game game = Start("BackLevel");
+			Assert.True(game.RunUntil(() => Shown("PanelIntro/TextIntro"), 7f));
+			GameObject intro = Find("PanelIntro/TextIntro");
+			game.Run(0.3f);
+			intro.SetActive(false);
+			intro.SetActive(true);
+			Assert.True(game.RunUntil(() => intro.GetComponent<Text>().text == "Transmission:\nInvaders breach the Binary Void", 10f));
+			NoExceptions();
+		}
+
+		[Fact]
 		public void AfterTheLevelItSavesShowsStatisticsOutroAndScrollingCreditsThenReturnsToTheMenu ()
 		{
 			Game game = AfterLevel(frameTime: 1f / 30f);

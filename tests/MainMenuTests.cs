@@ -163,6 +163,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheMenuFadeStopsWhenTheBriefingMusicStarts ()
+		{
+			Game game = Start("MainMenu");
+			game.Run(0.1f);
+			game.Do("click=PanelMainMenu/ButtonStart");
+			Assert.True(game.RunUntil(() => EngineHost.ActiveScene == "BackLevel", 3.1f));
+			game.Run(10f);
+			Assert.True(Music.isPlaying && Music.clip == AudioManager.instance.gameMusic[1]);
+			NoExceptions();
+		}
+
+		[Fact]
+		public void TheCheatMessageKeepsItsTextWhenHiddenWhileBlankedMidBlink ()
+		{
+			Game game = Start("MainMenu");
+			game.Run(0.5f);
+			Type(game, "harddefense");
+			Assert.True(game.RunUntil(() => Shown("PanelMainMenu/TextCheat") && TextAt("PanelMainMenu/TextCheat") == "", 0.5f));
+			GameObject cheat = Find("PanelMainMenu/TextCheat");
+			cheat.SetActive(false);
+			cheat.SetActive(true);
+			game.Run(1f);
+			Assert.Equal("Infinite Defense", TextAt("PanelMainMenu/TextCheat"));
+			NoExceptions();
+		}
+
+		[Fact]
 		public void MenusShowTheCursorCreditsTakeFocusAndQuitEndsTheRun ()
 		{
 			Game game = Start("MainMenu");
