@@ -339,7 +339,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheLevelsDestroyerIdlesSwipesBombsFromTheBackgroundAndTracksTheShipWithItsRay ()
+		public void TheLevelsDestroyerIdlesSwipesBombsFromTheBackgroundAndTracksTheShipWithItsRayAndCannon ()
 		{
 			Game g = Level(true, 3);
 			gm.cheatMode = true;
@@ -349,7 +349,8 @@ namespace Tests
 			Assert.True(g.RunUntil(() => Object.FindObjectOfType<AlienDestroyer>() != null, 8f));
 			GameObject boss = Object.FindObjectOfType<AlienDestroyer>().gameObject;
 			AlienDestroyerAI ai = boss.GetComponent<AlienDestroyerAI>();
-			bool idle = false, swipe = false, background = false, bombs = false, ray = false;
+			HashSet<GameObject> fired = new HashSet<GameObject>();
+			bool idle = false, swipe = false, background = false, bombs = false, ray = false, cannon = false;
 			g.RunUntil(() =>
 			{
 				Vector3 p = boss.transform.position;
@@ -358,9 +359,12 @@ namespace Tests
 				background |= p.y >= 60f && boss.transform.localScale.x == 0.5f && !boss.GetComponentInChildren<Collider2D>().enabled;
 				bombs |= background && Count("BombLarge") > 0 && !ai.thrustDown;
 				ray |= Object.FindObjectsOfType<RayCapital>().Any(r => r.GetComponent<Collider2D>().enabled);
-				return idle && swipe && bombs && ray;
+				// Each round of the cannon leaves toward the ship at its 25.
+				foreach (GameObject o in EngineHost.Objects.Where(o => o.name == "GrenadeStar(Clone)" && fired.Add(o)).ToList())
+					cannon |= gm.player != null && Vector2.Dot(o.GetComponent<Rigidbody2D>().velocity, (Ship.transform.position - o.transform.position).normalized) > 20f;
+				return idle && swipe && bombs && ray && cannon;
 			}, 200f);
-			Assert.True(idle && swipe && background && bombs && ray, idle + " " + swipe + " " + background + " " + bombs + " " + ray);
+			Assert.True(idle && swipe && background && bombs && ray && cannon, idle + " " + swipe + " " + background + " " + bombs + " " + ray + " " + cannon);
 			NoExceptions();
 		}
 	}

@@ -182,11 +182,17 @@ namespace MiteTix.RPGCharacter
 			boneWeights.Clear();
 			combineInstances.Clear();
 
+			texturesDiffuse.ForEach(DestroyImmediate);
+			texturesNormals.ForEach(DestroyImmediate);
+			texturesMetallic.ForEach(DestroyImmediate);
 			texturesDiffuse.Clear();
 			texturesNormals.Clear();
 			texturesMetallic.Clear();
 
 			if (myCombinedMesh) DestroyImmediate(myCombinedMesh);
+			if (diffuseAtlas) DestroyImmediate(diffuseAtlas);
+			if (normalsAtlas) DestroyImmediate(normalsAtlas);
+			if (specularAtlas) DestroyImmediate(specularAtlas);
 
 			// Turns on the meshes a previous combine hid, so the search below and the re-bake see
 			// them again.
@@ -486,6 +492,9 @@ namespace MiteTix.RPGCharacter
 			boneWeights.Clear();
 			combineInstances.Clear();
 
+			texturesDiffuse.ForEach(DestroyImmediate);
+			texturesNormals.ForEach(DestroyImmediate);
+			texturesMetallic.ForEach(DestroyImmediate);
 			texturesDiffuse.Clear();
 			texturesNormals.Clear();
 			texturesMetallic.Clear();
