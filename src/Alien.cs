@@ -80,7 +80,7 @@ public class Alien : MonoBehaviour {
 			// 33" is 33 chances in 101.
 			int d100 = Random.Range(0, 100 + 1);
 			if ((HP < 10 && d100 < 1) || (HP >= 10 && HP < 20 && d100 < 2) || (HP >= 20 && HP < 50 && d100 < 3) || (HP >= 50 && d100 < 33)) {
-				GameObject c = Instantiate(core, transform.position, Quaternion.identity) as GameObject;
+				GameObject c = Instantiate(core, transform.position, Quaternion.identity);
 				c.GetComponent<Rigidbody2D>().AddForce(Vector2.down * 20f, ForceMode2D.Impulse);
 			}
 		}
@@ -184,7 +184,7 @@ public class Alien : MonoBehaviour {
 	
 	private IEnumerator ExplosionArray() {
 		gameTools.OnExplode(gameObject, "Medium", Random.Range(-3f, -1f), Random.Range(-2f, -1f), 1f, false);
-		gameTools.OnExplode(gameObject, "Medium", Random.Range(00f, 3f), Random.Range(00f, 2f), 1f, false);
+		gameTools.OnExplode(gameObject, "Medium", Random.Range(0f, 3f), Random.Range(0f, 2f), 1f, false);
 		yield return new WaitForSeconds(0.5f);
 		gameTools.OnExplode(gameObject, "Medium", Random.Range(-4f, 4f), Random.Range(-2f, 2f), 1f, false);
 		yield return new WaitForSeconds(0.25f);

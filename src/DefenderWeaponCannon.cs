@@ -51,7 +51,7 @@ public class DefenderWeaponCannon : MonoBehaviour {
 					foreach (GameObject g in roundNumbers)
 					{
 						gameTools.MuzzleFlash(g, fireRate, new Color32(255, 255, 255, 255), 20);
-						Rigidbody2D newRound = Instantiate(roundPrefab, g.transform.position, g.transform.rotation) as Rigidbody2D;
+						Rigidbody2D newRound = Instantiate(roundPrefab, g.transform.position, g.transform.rotation);
 						newRound.velocity = transform.up * roundSpeed;
 					}
 					currentAmmo --;

@@ -54,7 +54,7 @@ public class DefenderWeaponHam : MonoBehaviour {
 			}
 
 			Rigidbody2D newRound = Instantiate(roundPrefab, new Vector2(shootPositionX, roundNumber.transform.position.y), 
-			                                   roundNumber.transform.rotation) as Rigidbody2D;
+			                                   roundNumber.transform.rotation);
 			newRound.velocity = transform.up * roundSpeed;
 			fireTime = fireDelay;
 		}

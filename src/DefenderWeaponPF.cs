@@ -70,7 +70,7 @@ public class DefenderWeaponPF : MonoBehaviour {
 					sfx.Play();
 				}
 				Rigidbody2D newRound = Instantiate(roundPrefab, roundNumber.transform.position, 
-				                                   roundNumber.transform.rotation) as Rigidbody2D;
+				                                   roundNumber.transform.rotation);
 				// With the defaults, a full 1 second charge gives an impulse of 36, and a 0.5
 				// second charge gives 18.
 				newRound.AddForce(transform.up * roundMaxForce * fireChargeTime, ForceMode2D.Impulse);

@@ -159,7 +159,7 @@ public class MineContact : MonoBehaviour
 
             if (nearbyObject.tag == "ForceBrick")
             {
-                nearbyObject.gameObject.GetComponent<ForceBrick>().hitPoints -= 3;;
+                nearbyObject.gameObject.GetComponent<ForceBrick>().hitPoints -= 3;
 
                 if (nearbyObject.gameObject.GetComponent<ForceBrick>().hitPoints > 0)
                 {

@@ -30,11 +30,9 @@ public class SceneBackLevel : MonoBehaviour
     /// </summary>
     IEnumerator MoveUiObject(GameObject iRect, Vector2 endPos, float speed)
     {
-        Vector2 recticleEndPos = endPos;
-        
-        while (iRect.GetComponent<RectTransform>().anchoredPosition != recticleEndPos)
+        while (iRect.GetComponent<RectTransform>().anchoredPosition != endPos)
         {
-            iRect.GetComponent<RectTransform>().anchoredPosition = Vector2.MoveTowards(iRect.GetComponent<RectTransform>().anchoredPosition, recticleEndPos, speed * Time.deltaTime);
+            iRect.GetComponent<RectTransform>().anchoredPosition = Vector2.MoveTowards(iRect.GetComponent<RectTransform>().anchoredPosition, endPos, speed * Time.deltaTime);
             yield return null;
         }
     }

@@ -323,7 +323,7 @@ public class _stage_control : MonoBehaviour {
         _is_gameover = false;
 
         // Destroyed tiles compare equal to null and are dropped before a target is picked.
-        _cubeslist.RemoveAll((Transform) => Transform == null);
+        _cubeslist.RemoveAll(t => t == null);
 
         _random_colors();
     }
@@ -341,7 +341,7 @@ public class _stage_control : MonoBehaviour {
         {
             GameObject _go = _generate_platform();
             _go.SetActive(false);
-            _line.GetComponent<_line>()._objs[i] = _go.transform.transform;
+            _line.GetComponent<_line>()._objs[i] = _go.transform;
 
             _size_platforms = _go.GetComponent<_platform>()._sprt.gameObject.GetComponent<Renderer>().bounds.size.x;
             if (pos_x == 0)
@@ -403,8 +403,7 @@ public class _stage_control : MonoBehaviour {
     }
 
     GameObject _generate_platform() {
-        GameObject _go = Instantiate(_Platforms) as GameObject;
-        return _go;
+        return Instantiate(_Platforms);
     }
 
     public void _move_player_to(Transform _go, int _time) {
@@ -418,7 +417,7 @@ public class _stage_control : MonoBehaviour {
             // completes the level.
             _add_score(_time);
 
-            GameObject particle = Instantiate(_good_particles) as GameObject;
+            GameObject particle = Instantiate(_good_particles);
             particle.GetComponent<ParticleSystem>().startColor = _go.GetComponent<_platform>()._sprt.color;
             particle.transform.position = _go.position;
 
@@ -487,12 +486,9 @@ public class _stage_control : MonoBehaviour {
     /// </summary>
     void _random_colors() {
         int random = UnityEngine.Random.Range(0, (_cubeslist.Count));
-        Color _c_touch = Color.white;
 
         _cubeslist[random].gameObject.name = "good";
-        _c_touch = _touch_c[0];
-        
-        _cubeslist[random].GetComponent<_platform>()._start_time(UnityEngine.Random.Range(_intdats[2], _intdats[3]), _c_touch);
+        _cubeslist[random].GetComponent<_platform>()._start_time(UnityEngine.Random.Range(_intdats[2], _intdats[3]), _touch_c[0]);
         _cubeslist_active.Add(_cubeslist[random]);
         _cubeslist.Remove(_cubeslist[random]);
 
