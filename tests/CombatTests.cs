@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	/// <summary>Combat (J11), enemies (J12) and the boss (J13) in the Level scene: prefabs placed as the level places them,
+	/// <summary>Combat, enemies and the boss in the Level scene: prefabs placed as the level places them,
 	/// rounds fired as the weapons fire them (instantiated at a muzzle, then given their speed).</summary>
 	public class CombatTests : GameTest
 	{
@@ -56,7 +56,7 @@ namespace Tests
 			return boss;
 		}
 
-		// ---------- J11 ----------
+		// ---------- combat ----------
 
 		[Fact]
 		public void TheShipsRocketsKillDronesForPointsAndCountsAndTheBlastsAreRemoved ()
@@ -163,7 +163,7 @@ namespace Tests
 			NoExceptions();
 		}
 
-		// ---------- J12 ----------
+		// ---------- enemies ----------
 
 		[Fact]
 		public void TheWaveWarpsInSweepsDownFiresWithinItsAmmoSpeedsUpPerKillAndRetreats ()
@@ -289,7 +289,7 @@ namespace Tests
 			NoExceptions();
 		}
 
-		// ---------- J13 ----------
+		// ---------- boss ----------
 
 		[Fact]
 		public void TheDestroyerArrivesAtTenLosesHullPointsWithEachSideAndEndsWithItsHull ()
